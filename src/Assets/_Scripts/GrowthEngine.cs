@@ -1,0 +1,8 @@
+public enum CrystalType {
+	None,
+	Blue,
+	Pink,
+	Red,
+	White,
+	Goal
+}
