@@ -1,8 +1,0 @@
-public enum CrystalType {
-	None,
-	Blue,
-	Pink,
-	Red,
-	White,
-	Goal
-}
