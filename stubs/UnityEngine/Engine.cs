@@ -40,8 +40,7 @@ namespace UnityEngine {
 			level = -1;
 			_scenes[scene]();
 			foreach (var g in objects.ToArray())
-				foreach (var c in g.components.ToArray())
-					Send(c, "Awake");
+				SendAll(g, "Awake");
 			Frame();
 		}
 
@@ -113,7 +112,7 @@ namespace UnityEngine {
 			r.until = r.steps.Current is WaitForSeconds w ? Time.time + w.seconds : 0;
 		}
 
-		static void SendAll (GameObject g, string message) {
+		internal static void SendAll (GameObject g, string message) {
 			foreach (var c in g.components.ToArray())
 				Send(c, message);
 		}
@@ -139,7 +138,7 @@ namespace UnityEngine {
 	}
 
 	public static class Application {
-		// Unity's loads the scene at the end of the frame; so does this.
+		// The scene is loaded at the end of the frame.
 		public static void LoadLevel (int index) {
 			Engine.level = index;
 		}

@@ -17,8 +17,7 @@ namespace UnityEngine {
 			foreach (var c in original.components)
 				copy.Add(c.Copy());
 			copy.SetActive(original.activeSelf);
-			foreach (var c in copy.components.ToArray())
-				Engine.Send(c, "Awake");
+			Engine.SendAll(copy, "Awake");
 			return copy;
 		}
 
