@@ -66,7 +66,9 @@ public class GameTests {
 		Assert.Equal(CrystalType.Red, engine.nextSeedType);
 		Game.Command("right");
 		Assert.Equal(CrystalType.Blue, engine.nextSeedType);
-		Game.Command("wait 3");
+		Game.Command("wait 1.5");
+		Assert.InRange(ui.blackOverlay.color.a, 0.2f, 0.8f);
+		Game.Command("wait 1.5");
 		Assert.False(ui.blackOverlay.gameObject.activeSelf || ui.cameraBlocker.activeSelf);
 	}
 

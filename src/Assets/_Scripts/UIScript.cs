@@ -106,6 +106,7 @@ public class UIScript : MonoBehaviour {
 	bool _leftClicked;
 	bool _rightClicked;
 	bool _flashingPanel;
+	bool _fadingIn;
 
 	AudioSource _audio;
 	float _nextTone;
@@ -146,7 +147,7 @@ public class UIScript : MonoBehaviour {
 				cursorClosed = cursorClosed;
 				StartCoroutine(FadeOutRight());
 			}
-			if (_leftClicked && _rightClicked) {
+			if (_leftClicked && _rightClicked && !_fadingIn) {
 				StartCoroutine(FadeIn());
 			}
 		} else {
@@ -219,6 +220,7 @@ public class UIScript : MonoBehaviour {
 	}
 	
 	public IEnumerator FadeIn() {
+		_fadingIn = true;
 		float targetTime = Time.time + fadeInTime;
 		float initalVolume = _audio.volume;
 		while (Time.time < targetTime) {
