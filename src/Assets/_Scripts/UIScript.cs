@@ -124,7 +124,7 @@ public class UIScript : MonoBehaviour {
     }
 
     void Start () {
-		_nextTone = Time.time + -1;
+		_nextTone = Time.time - 1;
 		resetButton.gameObject.SetActive(false);
     }
     
