@@ -132,9 +132,7 @@ public class GrowthEngine : MonoBehaviour {
 
 	void CreateStartPoints () {
 		_whiteSet.Clear ();
-		int r = 3;
-		int e = Random.Range(0, r);
-		switch (e) {
+		switch (Random.Range(0, 3)) {
 		case 0:
 			GrowCrystalAt(length/2, width/2, 0, CrystalType.White, -1);
 			break;
